@@ -143,6 +143,7 @@ namespace GatewayIPTool
                     Thread recThread = new Thread(new ParameterizedThreadStart(RecvThread));
                     recThread.IsBackground = true;
                     recThread.Start(UDPsend);
+                    UdpSend(UDPsend, msg, 1);
                 }
                 catch
                 {

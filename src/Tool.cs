@@ -35,12 +35,14 @@ namespace GatewayIPTool
         }
 
         private static volatile bool isStop = false;
+        private static volatile int stops = 0; // a thread ends at the first stopUdp after it started, even if a new start clears isStop
         private static int remotePort = 9528; //Port
 
         public static void UdpSend(object o, string info, int num)
         {
             int i = 0;
-            while (!isStop)
+            int started = stops;
+            while (!isStop && started == stops)
             {
                 if (i >= num)
                 {
@@ -66,7 +68,8 @@ namespace GatewayIPTool
         {
             UdpClient udp = o as UdpClient;
             IPEndPoint remotEP = new IPEndPoint(IPAddress.Broadcast, 0);
-            while (!isStop)
+            int started = stops;
+            while (!isStop && started == stops)
             {
                 try
                 {
@@ -126,6 +129,7 @@ namespace GatewayIPTool
         public static void stopUdp()
         {
             isStop = true;
+            stops++;
         }
 
         public static void startOneUdp(string msg)

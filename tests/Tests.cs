@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using GatewayIPTool;
@@ -44,6 +45,13 @@ public class Tests
         var from = new IPEndPoint(IPAddress.Any, 0);
         Assert.Equal("hello", Encoding.UTF8.GetString(listener.Receive(ref from)));
         Assert.Equal("hello", Encoding.UTF8.GetString(listener.Receive(ref from)));
+        Assert.Throws<SocketException>(() => listener.Receive(ref from));
+
+        // a stop, then a new start (which clears isStop) while the old sender sleeps: the old one sends no more
+        new Thread(() => Tool.UdpSend(new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)), "old", 3)).Start();
+        Assert.Equal("old", Encoding.UTF8.GetString(listener.Receive(ref from)));
+        Tool.stopUdp();
+        typeof(Tool).GetField("isStop", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Assert.Throws<SocketException>(() => listener.Receive(ref from));
     }
 

@@ -50,11 +50,11 @@ namespace GatewayIPTool
                 }
                 try
                 {
-                    IPEndPoint remotEP = new IPEndPoint(IPAddress.Broadcast, remotePort);
+                    IPEndPoint remoteEP = new IPEndPoint(IPAddress.Broadcast, remotePort);
                     byte[] byteData = Encoding.UTF8.GetBytes(info);
 
                     UdpClient udp = o as UdpClient;
-                    udp.Send(byteData, byteData.Length, remotEP);
+                    udp.Send(byteData, byteData.Length, remoteEP);
                 }
                 catch
                 {
@@ -67,13 +67,13 @@ namespace GatewayIPTool
         public static void RecvThread(object o)
         {
             UdpClient udp = o as UdpClient;
-            IPEndPoint remotEP = new IPEndPoint(IPAddress.Broadcast, 0);
+            IPEndPoint remoteEP = new IPEndPoint(IPAddress.Broadcast, 0);
             int started = stops;
             while (!isStop && started == stops)
             {
                 try
                 {
-                    byte[] byteData = udp.Receive(ref remotEP);
+                    byte[] byteData = udp.Receive(ref remoteEP);
                     string json = Encoding.UTF8.GetString(byteData);
                     Console.WriteLine(json);
                     if (json.IndexOf("LMGateway/search") > -1)
